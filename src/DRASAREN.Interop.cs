@@ -88,7 +88,7 @@ namespace DRASAREN.Interop {
         public bool SecPrivAvailable {
             get {
                 if (this.ocx == null) {
-                    throw new AxHost.InvalidActiveXStateException("StartTime", AxHost.ActiveXInvokeKind.PropertyGet);
+                    throw new AxHost.InvalidActiveXStateException("SecPrivAvailable", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
                 // Security members use the private security interface, whose cast AttachInterfaces
                 // also verified.
@@ -101,7 +101,7 @@ namespace DRASAREN.Interop {
         ]
         public bool Logon(string UserName, string Password) {
             if (this.ocx == null) {
-                throw new AxHost.InvalidActiveXStateException("ConnectViaCLSID", AxHost.ActiveXInvokeKind.MethodInvoke);
+                throw new AxHost.InvalidActiveXStateException("Logon", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             bool _retval = false;
             ((COMISDACSecurityPrivate)this.ocx).Logon(UserName, Password, out _retval);
@@ -113,7 +113,7 @@ namespace DRASAREN.Interop {
         ]
         public void Logoff() {
             if (this.ocx == null) {
-                throw new AxHost.InvalidActiveXStateException("ConnectViaCLSID", AxHost.ActiveXInvokeKind.MethodInvoke);
+                throw new AxHost.InvalidActiveXStateException("Logoff", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             ((COMISDACSecurityPrivate)this.ocx).Logoff();
         }

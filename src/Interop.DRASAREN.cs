@@ -182,4 +182,188 @@ namespace DRASAREN.Interop
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity, DispId(0x65)]
         void ConnectViaCLSID([In, MarshalAs(UnmanagedType.BStr)] string CLSID, [In, Optional, MarshalAs(UnmanagedType.Struct)] object node);
     }
+
+    /// <summary>
+    /// Current state of a data-access server, as returned by ServerState.
+    /// </summary>
+    public enum OPCServerState
+    {
+        OPCRunning = 1,
+        OPCFailed,
+        OPCNoconfig,
+        OPCSuspended,
+        OPCTest,
+        OPCDisconnected = 6
+    }
+
+    /// <summary>
+    /// Where a read takes its values from: the server's cache or the device itself.
+    /// </summary>
+    public enum OPCDataSource
+    {
+        OPCCache = 1,
+        OPCDevice = 2
+    }
+
+    /// <summary>
+    /// How the server's address space is organized, as returned by the browser.
+    /// </summary>
+    public enum OPCNamespaceTypes
+    {
+        OPCHierarchical = 1,
+        OPCFlat = 2
+    }
+
+    /// <summary>
+    /// The item collection of a group. The member order is the vtable order of the registered
+    /// interface and must not change.
+    /// </summary>
+    [ComImport, Guid("28E68F98-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
+    internal interface COMOPCItems : IEnumerable
+    {
+        COMIOPCGroup Parent { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Interface)] get; }
+        short DefaultRequestedDataType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        string DefaultAccessPath { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [param: MarshalAs(UnmanagedType.BStr)] set; }
+        bool DefaultIsActive { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        [DispId(1)]
+        int Count { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        [DispId(-4), TypeLibFunc(TypeLibFuncFlags.FRestricted), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler,CustomMarshalers, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
+        [DispId(0)]
+        COMOPCItem this[[In, MarshalAs(UnmanagedType.Struct)] object ItemSpecifier] { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Interface)]
+        COMOPCItem GetOPCItem([In] int ServerHandle);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Interface)]
+        COMOPCItem AddItem([In, MarshalAs(UnmanagedType.BStr)] string ItemID, [In] int ClientHandle);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void AddItems([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_BSTR)] ref Array ItemIDs, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ClientHandles, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array ServerHandles, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors, [In, Optional, MarshalAs(UnmanagedType.Struct)] object RequestedDataTypes, [In, Optional, MarshalAs(UnmanagedType.Struct)] object AccessPaths);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void Remove([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ServerHandles, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void Validate([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_BSTR)] ref Array ItemIDs, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors, [In, Optional, MarshalAs(UnmanagedType.Struct)] object RequestedDataTypes, [In, Optional, MarshalAs(UnmanagedType.Struct)] object AccessPaths);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void SetActive([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ServerHandles, [In] bool ActiveState, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void SetClientHandles([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ServerHandles, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ClientHandles, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void SetDataTypes([In] int NumItems, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array ServerHandles, [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] ref Array RequestedDataTypes, [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)] out Array Errors);
+    }
+
+    /// <summary>
+    /// One item of a group. Value, Quality and TimeStamp are what the client last received.
+    /// </summary>
+    [ComImport, Guid("28E68F99-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
+    internal interface COMOPCItem
+    {
+        COMIOPCGroup Parent { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Interface)] get; }
+        int ClientHandle { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        int ServerHandle { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        string AccessPath { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        int AccessRights { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        string ItemID { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        bool IsActive { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        short RequestedDataType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        [DispId(0)]
+        object Value { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Struct)] get; }
+        int Quality { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        DateTime TimeStamp { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        short CanonicalDataType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        short EUType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        object EUInfo { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Struct)] get; }
+        /// <summary>
+        /// Value, Quality and TimeStamp are optional VARIANT out-slots, filled only when passed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void Read([In] short Source, [MarshalAs(UnmanagedType.Struct), Optional] ref object Value, [MarshalAs(UnmanagedType.Struct), Optional] ref object Quality, [MarshalAs(UnmanagedType.Struct), Optional] ref object TimeStamp);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void Write([In, MarshalAs(UnmanagedType.Struct)] object Value);
+    }
+
+    /// <summary>
+    /// Browses the server's address space. ShowBranches and ShowLeafs fill the list that Count,
+    /// the indexer and the enumerator walk.
+    /// </summary>
+    [ComImport, Guid("28E68F94-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
+    internal interface COMOPCBrowser : IEnumerable
+    {
+        int Organization { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        string Filter { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [param: MarshalAs(UnmanagedType.BStr)] set; }
+        short DataType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        int AccessRights { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] set; }
+        string CurrentPosition { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(1)]
+        int Count { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        [DispId(0)]
+        string this[[In, MarshalAs(UnmanagedType.Struct)] object ItemSpecifier] { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(-4), TypeLibFunc(TypeLibFuncFlags.FRestricted), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler,CustomMarshalers, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ShowBranches();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ShowLeafs([In, Optional, MarshalAs(UnmanagedType.Struct)] object Flat);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void MoveUp();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void MoveToRoot();
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void MoveDown([In, MarshalAs(UnmanagedType.BStr)] string Branch);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void MoveTo([In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_BSTR)] ref Array Branches);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.BStr)]
+        string GetItemID([In, MarshalAs(UnmanagedType.BStr)] string Leaf);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] [return: MarshalAs(UnmanagedType.Struct)]
+        object GetAccessPaths([In, MarshalAs(UnmanagedType.BStr)] string ItemID);
+    }
+
+    /// <summary>
+    /// Private security interface, reached by casting the same server object. Its DispIds match
+    /// those of OPCServer's security members.
+    /// </summary>
+    [ComImport, Guid("88cbb69e-f359-49c5-b5d0-6da5ace4b475"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
+    internal interface COMISDACSecurityPrivate
+    {
+        [DispId(200)]
+        bool Available { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity] get; }
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity, DispId(201)]
+        void Logon([In, MarshalAs(UnmanagedType.BStr)] string UserName, [In, MarshalAs(UnmanagedType.BStr)] string Password, out bool Result);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity, DispId(202)]
+        void Logoff();
+    }
+
+    /// <summary>
+    /// Events of the server object. OPCServer's sink implements it and the server calls it by
+    /// DispId.
+    /// </summary>
+    [ComImport, Guid("28E68F93-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    internal interface DIOPCServerEvent
+    {
+        [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ServerShutDown([MarshalAs(UnmanagedType.BStr)] string Reason);
+    }
+
+    /// <summary>
+    /// Events of the group collection; the arrays are one-based.
+    /// </summary>
+    [ComImport, Guid("28E68F9D-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    internal interface DIOPCGroupsEvent
+    {
+        [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void GlobalDataChange([In] int TransactionID, [In] int GroupHandle, [In] int NumItems, [In, MarshalAs(UnmanagedType.AsAny)] ref Array ClientHandles, [In, MarshalAs(UnmanagedType.AsAny)] ref Array ItemValues, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Qualities, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Timestamps);
+    }
+
+    /// <summary>
+    /// Events of one group; the arrays are one-based.
+    /// </summary>
+    [ComImport, Guid("28E68F97-8D75-11d1-8DC3-3C302A000000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    internal interface DIOPCGroupEvent
+    {
+        [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void DataChange(int TransactionID, int NumItems, [MarshalAs(UnmanagedType.AsAny)] ref Array ClientHandles, [MarshalAs(UnmanagedType.AsAny)] ref Array ItemValues, [MarshalAs(UnmanagedType.AsAny)] ref Array Qualities, [MarshalAs(UnmanagedType.AsAny)] ref Array Timestamps);
+        [DispId(2), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ASyncReadComplete([In] int TransactionID, [In] int NumItems, [In, MarshalAs(UnmanagedType.AsAny)] ref Array ClientHandles, [In, MarshalAs(UnmanagedType.AsAny)] ref Array ItemValues, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Qualities, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Timestamps, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Errors);
+        [DispId(3), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ASyncWriteComplete([In] int TransactionID, [In] int NumItems, [In, MarshalAs(UnmanagedType.AsAny)] ref Array ClientHandles, [In, MarshalAs(UnmanagedType.AsAny)] ref Array Errors);
+        [DispId(4), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), SuppressUnmanagedCodeSecurity]
+        void ASyncCancelComplete([In] int CancelID);
+    }
 }

@@ -17,9 +17,15 @@ namespace DRASAREN.Interop.Stubs
 		private static readonly string[] propertyDescriptions = { "Item Canonical DataType", "Item Value", "Item Quality", "Item Timestamp", "Item Access Rights", "Item EU Type", "Item EU Info" };
 		private static readonly short[] propertyDataTypes = { 2, 12, 2, 7, 3, 3, 12 };
 		private readonly ConnectionPoint events = new ConnectionPoint(typeof(DIOPCServerEvent));
+		private readonly AutomationGroups groups;
 		private RobotSimulation device;
 		private string node = "";
 		private int localeID = 1033;
+
+		public AutomationServer()
+		{
+			groups = new AutomationGroups(this);
+		}
 
 		/// <summary>
 		/// The connected server; calls that need one throw E_FAIL without it.
@@ -80,7 +86,7 @@ namespace DRASAREN.Interop.Stubs
 		{
 			get
 			{
-				throw new NotImplementedException();
+				return groups;
 			}
 		}
 
@@ -88,7 +94,7 @@ namespace DRASAREN.Interop.Stubs
 		{
 			get
 			{
-				return Util.CreateOneBasedArray(Device.PublicGroupNames, typeof(string));
+				return Util.CreateOneBasedArray(Device.PublicGroups.Keys.ToArray(), typeof(string));
 			}
 		}
 
@@ -112,6 +118,7 @@ namespace DRASAREN.Interop.Stubs
 
 		public void Disconnect()
 		{
+			groups.RemoveAll();
 			device = null;
 			node = "";
 		}

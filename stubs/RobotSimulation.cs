@@ -16,8 +16,10 @@ namespace DRASAREN.Interop.Stubs
 		public readonly short MinorVersion = 0;
 		public readonly short BuildNumber = 1;
 		public readonly string VendorInfo = "Robot controller simulation (stand-in)";
-		public readonly string[] PublicGroupNames = { "RobotArm" };
-		public readonly string[] RobotArm = { "Robot.Arm.Position", "Robot.Arm.Enabled" };
+		public readonly Dictionary<string, string[]> PublicGroups = new Dictionary<string, string[]>
+		{
+			{ "RobotArm", new string[] { "Robot.Arm.Position", "Robot.Arm.Enabled" } },
+		};
 		public readonly List<Tag> Tags = new List<Tag>();
 
 		public RobotSimulation()
@@ -60,6 +62,7 @@ namespace DRASAREN.Interop.Stubs
 	internal class Tag
 	{
 		public const int Good = 192;
+		public const int OutOfService = 28;
 		public readonly string ItemID;
 		public readonly short CanonicalDataType;
 		/// <summary>

@@ -20,6 +20,14 @@ static class Robot
 	}
 
 	/// <summary>
+	/// A new group, named "Cell", on a newly connected server.
+	/// </summary>
+	public static OPCGroup Group()
+	{
+		return Connect().OPCGroups.Add("Cell");
+	}
+
+	/// <summary>
 	/// The HRESULT of the COMException that the call throws.
 	/// </summary>
 	public static uint Error(Action call)

@@ -1,13 +1,16 @@
 // Stand-in for the automation server's groups collection and its groups: there is no COM here.
-// Groups read and write the simulated server's tags through their items. Compiled only beside
-// src/, by the tests and the example.
+// Groups read and write the simulated server's tags through their items; each group works its
+// queue of asynchronous requests and sends its changes on its update tick (a timer at UpdateRate
+// ms). Compiled only beside src/, by the tests and the example.
 namespace DRASAREN.Interop.Stubs
 {
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.Linq;
 	using System.Reflection;
 	using System.Runtime.InteropServices;
+	using System.Threading;
 
 	internal class AutomationGroups : COMIOPCGroups, UCOMIConnectionPointContainer
 	{
@@ -135,6 +138,7 @@ namespace DRASAREN.Interop.Stubs
 		private void Remove(AutomationGroup group)
 		{
 			groups.Remove(group);
+			group.Stop();
 		}
 
 		public void FindConnectionPoint(ref Guid riid, out UCOMIConnectionPoint ppCP)
@@ -153,6 +157,14 @@ namespace DRASAREN.Interop.Stubs
 		internal readonly AutomationGroups Groups;
 		internal readonly ConnectionPoint Events = new ConnectionPoint(typeof(DIOPCGroupEvent));
 		private readonly AutomationItems items;
+		private readonly Timer timer;
+		private readonly object tick = new object();
+		/// <summary>
+		/// The queued asynchronous requests, by CancelID (0 once cancelled), in order.
+		/// </summary>
+		private readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
+		private int lastCancelID;
+		private int updateRate;
 		private string name;
 
 		public AutomationGroup(AutomationGroups groups, int serverHandle, string name, bool isPublic)
@@ -162,11 +174,12 @@ namespace DRASAREN.Interop.Stubs
 			this.name = name;
 			IsPublic = isPublic;
 			IsActive = groups.DefaultGroupIsActive;
-			UpdateRate = groups.DefaultGroupUpdateRate;
 			DeadBand = groups.DefaultGroupDeadband;
 			LocaleID = groups.DefaultGroupLocaleID;
 			TimeBias = groups.DefaultGroupTimeBias;
 			items = new AutomationItems(this);
+			timer = new Timer(Tick);
+			UpdateRate = groups.DefaultGroupUpdateRate;
 		}
 
 		public COMIOPCAutoServer Parent { get { return Groups.Server; } }
@@ -192,7 +205,20 @@ namespace DRASAREN.Interop.Stubs
 		public int LocaleID { get; set; }
 		public int TimeBias { get; set; }
 		public float DeadBand { get; set; }
-		public int UpdateRate { get; set; }
+
+		public int UpdateRate
+		{
+			get
+			{
+				return updateRate;
+			}
+			set
+			{
+				updateRate = value;
+				timer.Change(value, value);
+			}
+		}
+
 		public COMOPCItems OPCItems { get { return items; } }
 
 		/// <summary>
@@ -200,28 +226,18 @@ namespace DRASAREN.Interop.Stubs
 		/// </summary>
 		public void SyncRead(short Source, int NumItems, ref Array ServerHandles, out Array Values, out Array Errors, ref object Qualities, ref object TimeStamps)
 		{
-			Array values = Util.CreateOneBasedArray(typeof(object), NumItems);
-			Array qualities = Util.CreateOneBasedArray(typeof(int), NumItems);
-			Array timeStamps = Util.CreateOneBasedArray(typeof(DateTime), NumItems);
-			Errors = items.ForEach(NumItems, ServerHandles, (item, i) =>
-			{
-				int error = item.Read(Source);
-				if (error == 0)
-				{
-					values.SetValue(item.Value, i);
-					qualities.SetValue(item.Quality, i);
-					timeStamps.SetValue(item.TimeStamp, i);
-				}
-				return error;
-			});
-			Values = values;
+			AutomationItem[] slots = new AutomationItem[NumItems];
+			items.ForEach(NumItems, ServerHandles, (item, i) => Slot(slots, item, i));
+			Array[] read = Read(Source, slots);
+			Values = read[1];
+			Errors = read[4];
 			if (!(Qualities is Missing))
 			{
-				Qualities = qualities;
+				Qualities = read[2];
 			}
 			if (!(TimeStamps is Missing))
 			{
-				TimeStamps = timeStamps;
+				TimeStamps = read[3];
 			}
 		}
 
@@ -231,24 +247,155 @@ namespace DRASAREN.Interop.Stubs
 			Errors = items.ForEach(NumItems, ServerHandles, (item, i) => item.Tag.Write(values.GetValue(i)));
 		}
 
+		/// <summary>
+		/// Reads from the device on the next tick, into ASyncReadComplete.
+		/// </summary>
 		public void ASyncRead(int NumItems, ref Array ServerHandles, out Array Errors, int TransactionID, out int CancelID)
 		{
-			throw new NotImplementedException();
+			AutomationItem[] slots = new AutomationItem[NumItems];
+			Errors = items.ForEach(NumItems, ServerHandles, (item, i) => Slot(slots, item, i));
+			AutomationItem[] valid = slots.Where(item => item != null).ToArray();
+			CancelID = Queue(() =>
+			{
+				Array[] read = Read(2, valid);
+				Events.Raise<DIOPCGroupEvent>(sink => sink.ASyncReadComplete(TransactionID, valid.Length, ref read[0], ref read[1], ref read[2], ref read[3], ref read[4]));
+			});
 		}
 
+		/// <summary>
+		/// Writes on the next tick; the outcome goes out in ASyncWriteComplete.
+		/// </summary>
 		public void ASyncWrite(int NumItems, ref Array ServerHandles, ref Array Values, out Array Errors, int TransactionID, out int CancelID)
 		{
-			throw new NotImplementedException();
+			Array values = Values;
+			List<KeyValuePair<AutomationItem, object>> writes = new List<KeyValuePair<AutomationItem, object>>();
+			Errors = items.ForEach(NumItems, ServerHandles, (item, i) =>
+			{
+				writes.Add(new KeyValuePair<AutomationItem, object>(item, values.GetValue(i)));
+				return 0;
+			});
+			CancelID = Queue(() =>
+			{
+				Array clientHandles = Util.CreateOneBasedArray(writes.Select(write => write.Key.ClientHandle).ToArray(), typeof(int));
+				Array errors = Util.CreateOneBasedArray(writes.Select(write => write.Key.Tag.Write(write.Value)).ToArray(), typeof(int));
+				Events.Raise<DIOPCGroupEvent>(sink => sink.ASyncWriteComplete(TransactionID, writes.Count, ref clientHandles, ref errors));
+			});
 		}
 
+		/// <summary>
+		/// Sends every active item in a DataChange with the TransactionID on the next tick.
+		/// </summary>
 		public void ASyncRefresh(short Source, int TransactionID, out int CancelID)
 		{
-			throw new NotImplementedException();
+			if (!IsActive)
+			{
+				throw Hresult.Error(Hresult.E_FAIL);
+			}
+			CancelID = Queue(() => SendDataChange(TransactionID, Source, items.Cast<AutomationItem>().Where(item => item.IsActive).ToArray()));
 		}
 
+		/// <summary>
+		/// A queued request is dropped, and ASyncCancelComplete goes out on the next tick instead.
+		/// </summary>
 		public void ASyncCancel(int CancelID)
 		{
-			throw new NotImplementedException();
+			lock (queue)
+			{
+				int index = queue.FindIndex(request => request.Key == CancelID);
+				if (index < 0)
+				{
+					throw Hresult.Error(Hresult.E_FAIL);
+				}
+				queue[index] = new KeyValuePair<int, Action>(0, () => Events.Raise<DIOPCGroupEvent>(sink => sink.ASyncCancelComplete(CancelID)));
+			}
+		}
+
+		internal void Stop()
+		{
+			timer.Dispose();
+		}
+
+		/// <summary>
+		/// The update tick: works the queued requests, then, in an active and subscribed group,
+		/// sends the active items that changed since the client last received them in a DataChange.
+		/// </summary>
+		private void Tick(object state)
+		{
+			lock (tick)
+			{
+				KeyValuePair<int, Action>[] due;
+				lock (queue)
+				{
+					due = queue.ToArray();
+					queue.Clear();
+				}
+				foreach (KeyValuePair<int, Action> request in due)
+				{
+					request.Value();
+				}
+				if (IsActive && IsSubscribed)
+				{
+					AutomationItem[] changed = items.Cast<AutomationItem>().Where(item => item.IsActive && item.Changed()).ToArray();
+					if (changed.Length > 0)
+					{
+						SendDataChange(0, 1, changed);
+					}
+				}
+			}
+		}
+
+		private int Queue(Action request)
+		{
+			lock (queue)
+			{
+				queue.Add(new KeyValuePair<int, Action>(++lastCancelID, request));
+				return lastCancelID;
+			}
+		}
+
+		/// <summary>
+		/// Raises DataChange, and the collection's GlobalDataChange, with the items read from the
+		/// source.
+		/// </summary>
+		private void SendDataChange(int transactionID, short source, AutomationItem[] changed)
+		{
+			Array[] read = Read(source, changed);
+			foreach (AutomationItem item in changed)
+			{
+				item.Sent = new object[] { item.Value, item.Quality, item.TimeStamp };
+			}
+			Events.Raise<DIOPCGroupEvent>(sink => sink.DataChange(transactionID, changed.Length, ref read[0], ref read[1], ref read[2], ref read[3]));
+			Groups.Events.Raise<DIOPCGroupsEvent>(sink => sink.GlobalDataChange(transactionID, ClientHandle, changed.Length, ref read[0], ref read[1], ref read[2], ref read[3]));
+			Groups.Server.LastUpdateTime = DateTime.Now;
+		}
+
+		/// <summary>
+		/// Reads the items from the source into one-based arrays: client handles, values,
+		/// qualities, timestamps and errors. A null slot is an unknown handle.
+		/// </summary>
+		private static Array[] Read(short source, AutomationItem[] slots)
+		{
+			Array[] read = { Util.CreateOneBasedArray(typeof(int), slots.Length), Util.CreateOneBasedArray(typeof(object), slots.Length), Util.CreateOneBasedArray(typeof(int), slots.Length), Util.CreateOneBasedArray(typeof(DateTime), slots.Length), Util.CreateOneBasedArray(typeof(int), slots.Length) };
+			for (int i = 1; i <= slots.Length; i++)
+			{
+				AutomationItem item = slots[i - 1];
+				int error = item != null ? item.Read(source) : Hresult.OPC_E_INVALIDHANDLE;
+				if (error == 0)
+				{
+					read[0].SetValue(item.ClientHandle, i);
+					read[1].SetValue(item.Value, i);
+					read[2].SetValue(item.Quality, i);
+					read[3].SetValue(item.TimeStamp, i);
+				}
+				read[4].SetValue(error, i);
+			}
+			return read;
+		}
+
+		private static int Slot(AutomationItem[] slots, AutomationItem item, int i)
+		{
+			slots[i - 1] = item;
+			return 0;
 		}
 
 		public void FindConnectionPoint(ref Guid riid, out UCOMIConnectionPoint ppCP)

@@ -6,6 +6,7 @@ namespace DRASAREN.Interop.Stubs
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.Linq;
 	using System.Reflection;
 
 	internal class AutomationItems : COMOPCItems
@@ -234,20 +235,45 @@ namespace DRASAREN.Interop.Stubs
 		public DateTime TimeStamp { get; private set; }
 
 		/// <summary>
+		/// Value, quality and timestamp of the last DataChange that carried this item.
+		/// </summary>
+		internal object[] Sent;
+
+		/// <summary>
 		/// Reads the tag from the source (1 cache, 2 device), converted to the requested type, and
 		/// keeps it as what the client last received. Gives 0 or the item's error.
 		/// </summary>
 		internal int Read(short source)
 		{
 			object value;
-			int error = Tag.Convert(Tag.Value, requestedDataType != 0 ? requestedDataType : CanonicalDataType, out value);
+			int quality;
+			DateTime timeStamp;
+			int error = Sample(source, out value, out quality, out timeStamp);
 			if (error == 0)
 			{
 				Value = value;
-				Quality = source == 1 && !(IsActive && group.IsActive) ? Tag.OutOfService : Tag.Good;
-				TimeStamp = Tag.TimeStamp;
+				Quality = quality;
+				TimeStamp = timeStamp;
 			}
 			return error;
+		}
+
+		/// <summary>
+		/// Whether a cache read now differs from what the last DataChange carried.
+		/// </summary>
+		internal bool Changed()
+		{
+			object value;
+			int quality;
+			DateTime timeStamp;
+			return Sample(1, out value, out quality, out timeStamp) == 0 && (Sent == null || !Sent.SequenceEqual(new object[] { value, quality, timeStamp }));
+		}
+
+		private int Sample(short source, out object value, out int quality, out DateTime timeStamp)
+		{
+			quality = source == 1 && !(IsActive && group.IsActive) ? Tag.OutOfService : Tag.Good;
+			timeStamp = Tag.TimeStamp;
+			return Tag.Convert(Tag.Value, requestedDataType != 0 ? requestedDataType : CanonicalDataType, out value);
 		}
 
 		internal int SetDataType(short dataType)

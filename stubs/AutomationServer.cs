@@ -125,7 +125,7 @@ namespace DRASAREN.Interop.Stubs
 
 		public COMOPCBrowser CreateBrowser()
 		{
-			throw new NotImplementedException();
+			return new AutomationBrowser(Device);
 		}
 
 		public string GetErrorString(int ErrorCode)

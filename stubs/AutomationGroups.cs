@@ -364,9 +364,9 @@ namespace DRASAREN.Interop.Stubs
 			{
 				item.Sent = new object[] { item.Value, item.Quality, item.TimeStamp };
 			}
+			Groups.Server.LastUpdateTime = DateTime.Now;
 			Events.Raise<DIOPCGroupEvent>(sink => sink.DataChange(transactionID, changed.Length, ref read[0], ref read[1], ref read[2], ref read[3]));
 			Groups.Events.Raise<DIOPCGroupsEvent>(sink => sink.GlobalDataChange(transactionID, ClientHandle, changed.Length, ref read[0], ref read[1], ref read[2], ref read[3]));
-			Groups.Server.LastUpdateTime = DateTime.Now;
 		}
 
 		/// <summary>

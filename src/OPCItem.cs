@@ -87,9 +87,9 @@ public class OPCItem
 		item.Read ( ( short ) Source, ref Value, ref _Quality, ref _TimeStamp );
 		// If quality comes back null, Convert.ToInt32 yields 0.
 		Quality = Convert.ToInt32 ( _Quality ) ;
-		// The timestamp is an OLE Automation date. Null converts to 0.0, which is midnight of the
-		// OLE epoch, and 0.5 would be noon of that day.
-		TimeStamp = DateTime.FromOADate ( Convert.ToDouble ( _TimeStamp ) );
+		// The timestamp arrives as a DateTime, as interop marshals a VT_DATE. Null converts to
+		// DateTime.MinValue.
+		TimeStamp = Convert.ToDateTime ( _TimeStamp );
 	}
 
 	public void Read ( OPCDataSource Source, out int Quality, out DateTime TimeStamp )
@@ -97,7 +97,7 @@ public class OPCItem
 		object _Value = Type.Missing, _Quality = null, _TimeStamp = null;
 		item.Read ( ( short ) Source, ref _Value, ref _Quality, ref _TimeStamp );
 		Quality = Convert.ToInt32 ( _Quality ) ;
-		TimeStamp = DateTime.FromOADate ( Convert.ToDouble ( _TimeStamp ) ) ;
+		TimeStamp = Convert.ToDateTime ( _TimeStamp ) ;
 	}
 
 	public void Read ( OPCDataSource Source, out object Value, out DateTime TimeStamp )
@@ -105,7 +105,7 @@ public class OPCItem
 		object _Quality = Type.Missing, _TimeStamp = null;
 		Value = null;
 		item.Read ( ( short ) Source, ref Value, ref _Quality, ref _TimeStamp );
-		TimeStamp = DateTime.FromOADate ( Convert.ToDouble ( _TimeStamp ) );
+		TimeStamp = Convert.ToDateTime ( _TimeStamp );
 	}
 
 	public void Read ( OPCDataSource Source, out object Value, out int Quality )
@@ -134,7 +134,7 @@ public class OPCItem
 	{
 		object _Value = Type.Missing, _TimeStamp = null, _Quality = Type.Missing;
 		item.Read ( ( short ) Source, ref _Value, ref _Quality, ref _TimeStamp );
-		TimeStamp = DateTime.FromOADate ( Convert.ToDouble ( _TimeStamp ) ) ;
+		TimeStamp = Convert.ToDateTime ( _TimeStamp ) ;
 	}
 
 	public void Read ( OPCDataSource Source )

@@ -287,7 +287,7 @@ namespace DRASAREN.Interop.Stubs
 		}
 
 		/// <summary>
-		/// Fills what is not left out (Missing); the timestamp as an OLE Automation date.
+		/// Fills what is not left out (Missing); the timestamp as a DateTime, as COM interop hands over a VT_DATE.
 		/// </summary>
 		public void Read(short Source, ref object Value, ref object Quality, ref object TimeStamp)
 		{
@@ -306,7 +306,7 @@ namespace DRASAREN.Interop.Stubs
 			}
 			if (!(TimeStamp is Missing))
 			{
-				TimeStamp = this.TimeStamp.ToOADate();
+				TimeStamp = this.TimeStamp;
 			}
 		}
 

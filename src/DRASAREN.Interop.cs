@@ -498,10 +498,10 @@ namespace DRASAREN.Interop {
             catch (System.InvalidCastException) {
                 ocx = null;
             }
-            // This runs even after a failed cast, when ocx is null. Hashtable.Add throws
-            // ArgumentNullException on a null key, so the failure surfaces here and not in the
-            // catch above.
-            RCW2Wrapper.Add(ocx, this);
+            // After a failed cast ocx is null, and Hashtable.Add would throw on a null key.
+            if (ocx != null) {
+                RCW2Wrapper.Add(ocx, this);
+            }
         }
 
         internal void RaiseOnServerShutDown(string reason) {

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using DRASAREN.Interop;
 using Xunit;
@@ -19,6 +20,25 @@ public class OPCServerTests
 		server.CreateControl();
 		Assert.NotNull(server.GetOcx());
 		Assert.Equal(OPCServerState.OPCDisconnected, server.ServerState);
+	}
+
+	[Fact]
+	public void AControlWithoutTheServerInterfacesStaysInactive()
+	{
+		OPCServer server = new ControlOf(new object());
+		Assert.Throws<AxHost.InvalidActiveXStateException>(() => server.GetOPCServers());
+	}
+
+	/// <summary>
+	/// A control whose created object is the one given, as AxHost hands it to AttachInterfaces.
+	/// </summary>
+	private class ControlOf : OPCServer
+	{
+		public ControlOf(object control)
+		{
+			typeof(AxHost).GetField("ocx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, control);
+			AttachInterfaces();
+		}
 	}
 
 	[Fact]

@@ -330,9 +330,7 @@ namespace DRASAREN.Interop {
                 // Servers that do not support public groups throw NotImplementedException. That
                 // case yields an empty array rather than an exception.
                 try {
-                     object PublicGroupNames;
-                     PublicGroupNames = this.ocx.PublicGroupNames;
-                     return (string[])Util.CreateZeroBasedArray((Array)PublicGroupNames, typeof(System.String));
+                     return (string[])Util.CreateZeroBasedArray((Array)this.ocx.PublicGroupNames, typeof(System.String));
                 }
                 catch (NotImplementedException) {
                     return new string[0];
@@ -359,14 +357,14 @@ namespace DRASAREN.Interop {
             }
             // The server expects a one-based array. For example, three IDs {5,6,7} become an array
             // indexed 1..3; a null input passes through as null.
-            Array _PropertyIDs = Util.CreateOneBasedArray((Array)PropertyIDs, typeof(int));
+            Array _PropertyIDs = Util.CreateOneBasedArray(PropertyIDs, typeof(int));
             Array _NewItemIDs;
             Array _Errors;
             // The results come back with the server's bounds and are rebased to zero-based arrays
             // below. Null string elements are replaced by string.Empty.
             this.ocx.LookupItemIDs(ItemID, Count, ref _PropertyIDs, out _NewItemIDs, out _Errors);
-            Errors = (int[])Util.CreateZeroBasedArray((Array)_Errors, typeof(System.Int32));
-            NewItemIDs = (string[])Util.CreateZeroBasedArray((Array)_NewItemIDs, typeof(System.String));
+            Errors = (int[])Util.CreateZeroBasedArray(_Errors, typeof(System.Int32));
+            NewItemIDs = (string[])Util.CreateZeroBasedArray(_NewItemIDs, typeof(System.String));
         }
 
         public void GetItemProperties(string ItemID, int Count, int[] PropertyIDs, out object[] PropertyValues, out int[] Errors) {
@@ -375,12 +373,12 @@ namespace DRASAREN.Interop {
             }
             // PropertyIDs is rebased to start at index 1, as in LookupItemIDs. PropertyValues and
             // Errors are copied back to zero-based arrays.
-            Array _PropertyIDs = Util.CreateOneBasedArray((Array)PropertyIDs, typeof(int));
+            Array _PropertyIDs = Util.CreateOneBasedArray(PropertyIDs, typeof(int));
             Array _PropertyValues;
             Array _Errors;
             this.ocx.GetItemProperties(ItemID, Count, ref _PropertyIDs, out _PropertyValues, out _Errors);
-            Errors = (int[])Util.CreateZeroBasedArray((Array)_Errors, typeof(System.Int32));
-            PropertyValues = (object[])Util.CreateZeroBasedArray((Array)_PropertyValues, typeof(System.Object));
+            Errors = (int[])Util.CreateZeroBasedArray(_Errors, typeof(System.Int32));
+            PropertyValues = (object[])Util.CreateZeroBasedArray(_PropertyValues, typeof(System.Object));
         }
 
         public void QueryAvailableProperties(string ItemID, out int Count, out int[] PropertyIDs, out string[] Descriptions, out short[] DataTypes) {
@@ -393,9 +391,9 @@ namespace DRASAREN.Interop {
             // Count is written directly by the server. The three arrays are rebased to zero-based
             // arrays, and Descriptions get string.Empty in place of nulls.
             this.ocx.QueryAvailableProperties(ItemID, out Count, out _PropertyIDs, out _Descriptions, out _DataTypes);
-            PropertyIDs = (int[])Util.CreateZeroBasedArray((Array)_PropertyIDs, typeof(System.Int32));
-            Descriptions = (string[])Util.CreateZeroBasedArray((Array)_Descriptions, typeof(System.String));
-            DataTypes = (short[])Util.CreateZeroBasedArray((Array)_DataTypes, typeof(System.Int16));
+            PropertyIDs = (int[])Util.CreateZeroBasedArray(_PropertyIDs, typeof(System.Int32));
+            Descriptions = (string[])Util.CreateZeroBasedArray(_Descriptions, typeof(System.String));
+            DataTypes = (short[])Util.CreateZeroBasedArray(_DataTypes, typeof(System.Int16));
         }
 
         public int[] QueryAvailableLocaleIDs() {
@@ -410,7 +408,7 @@ namespace DRASAREN.Interop {
             if (this.ocx == null) {
                 throw new AxHost.InvalidActiveXStateException("GetErrorString", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            return this.ocx.GetErrorString((int)ErrorCode);
+            return this.ocx.GetErrorString(ErrorCode);
         }
 
         public OPCBrowser CreateBrowser() {

@@ -141,8 +141,7 @@ namespace DRASAREN.Interop
 
 		public void ShowLeafs(bool Flat)
 		{
-			Object o_Flat = (Object)Flat;
-			browser.ShowLeafs(o_Flat);
+			browser.ShowLeafs(Flat);
 		}
 
 		public void ShowLeafs()

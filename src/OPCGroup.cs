@@ -94,8 +94,7 @@ namespace DRASAREN.Interop
 			{
 				// Returns the wrapper already registered for this server rather than creating a
 				// new one.
-				COMIOPCAutoServer s = (COMIOPCAutoServer)group.Parent;
-				return (OPCServer)(OPCServer.RCW2Wrapper[s]);
+				return (OPCServer)(OPCServer.RCW2Wrapper[group.Parent]);
 			}
 		}
 
@@ -235,7 +234,7 @@ namespace DRASAREN.Interop
 		/// </summary>
 		public void SyncRead(OPCDataSource Source, int NumItems, int[] ServerHandles, out object[] Values, out int[] Errors, out int[] Qualities, out DateTime[] TimeStamps)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
 
 			System.Array a_Values, a_Errors;
 			// Passing null asks the server to return qualities and timestamps. If the server
@@ -258,7 +257,7 @@ namespace DRASAREN.Interop
 
 		public void SyncRead(OPCDataSource Source, int NumItems, int[] ServerHandles, out Object[] Values, out int[] Errors, out int[] Qualities)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
 
 			System.Array a_Values, a_Errors;
 			Object a_Qualities = null;
@@ -275,7 +274,7 @@ namespace DRASAREN.Interop
 
 		public void SyncRead(OPCDataSource Source, int NumItems, int[] ServerHandles, out Object[] Values, out int[] Errors, out DateTime[] TimeStamps)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
 
 			System.Array a_Values = Util.CreateOneBasedArray(typeof(Object), NumItems);
 			System.Array a_Errors;
@@ -293,7 +292,7 @@ namespace DRASAREN.Interop
 
 		public void SyncRead(OPCDataSource Source, int NumItems, int[] ServerHandles, out Object[] Values, out int[] Errors)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
 
 			System.Array a_Values = Util.CreateOneBasedArray(typeof(Object), NumItems);
 			System.Array a_Errors;
@@ -311,8 +310,8 @@ namespace DRASAREN.Interop
 		/// </summary>
 		public void SyncWrite(int NumItems, int[] ServerHandles, Object[] Values, out int[] Errors)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
-			System.Array a_Values = Util.CreateOneBasedArray((System.Array)Values, typeof(Object));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
+			System.Array a_Values = Util.CreateOneBasedArray(Values, typeof(Object));
 			System.Array a_Errors;
 
 			group.SyncWrite(NumItems, ref a_Handles, ref a_Values, out a_Errors);
@@ -327,7 +326,7 @@ namespace DRASAREN.Interop
 		/// </summary>
 		public void ASyncRead(int NumItems, int[] ServerHandles, out int[] Errors, int TransactionID, out int CancelID)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
 			System.Array a_Errors;
 			group.ASyncRead(NumItems, ref a_Handles, out a_Errors, TransactionID, out CancelID);
 			Errors = (int[])Util.CreateZeroBasedArray(a_Errors, typeof(int));
@@ -335,8 +334,8 @@ namespace DRASAREN.Interop
 
 		public void ASyncWrite(int NumItems, int[] ServerHandles, Object[] Values, out int[] Errors, int TransactionID, out int CancelID)
 		{
-			System.Array a_Handles = Util.CreateOneBasedArray((System.Array)ServerHandles, typeof(int));
-			System.Array a_Values = Util.CreateOneBasedArray((System.Array)Values, typeof(Object));
+			System.Array a_Handles = Util.CreateOneBasedArray(ServerHandles, typeof(int));
+			System.Array a_Values = Util.CreateOneBasedArray(Values, typeof(Object));
 			System.Array a_Errors;
 			group.ASyncWrite(NumItems, ref a_Handles, ref a_Values, out a_Errors, TransactionID, out CancelID);
 			Errors = (int[])Util.CreateZeroBasedArray(a_Errors, typeof(int));

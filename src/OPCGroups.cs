@@ -88,8 +88,7 @@ namespace DRASAREN.Interop
 		{
 			get
 			{
-				COMIOPCAutoServer s = (COMIOPCAutoServer)groups.Parent;
-				return (OPCServer)(OPCServer.RCW2Wrapper[s]);
+				return (OPCServer)(OPCServer.RCW2Wrapper[groups.Parent]);
 			}
 		}
 
@@ -305,7 +304,7 @@ namespace DRASAREN.Interop
 					{
 						return new OPCGroup(g);
 					}
-					return (Object)null;
+					return null;
 				}
 			}
 

@@ -20,7 +20,7 @@ namespace DRASAREN.Interop.Stubs
 			this.device = device;
 		}
 
-		public int Organization { get { return 1; } }
+		public int Organization { get { return (int)OPCNamespaceTypes.OPCHierarchical; } }
 		public string Filter { get; set; } = "";
 		public short DataType { get; set; }
 		public int AccessRights { get; set; }

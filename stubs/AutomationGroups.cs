@@ -257,7 +257,7 @@ namespace DRASAREN.Interop.Stubs
 			AutomationItem[] valid = slots.Where(item => item != null).ToArray();
 			CancelID = Queue(() =>
 			{
-				Array[] read = Read(2, valid);
+				Array[] read = Read((short)OPCDataSource.OPCDevice, valid);
 				Events.Raise<DIOPCGroupEvent>(sink => sink.ASyncReadComplete(TransactionID, valid.Length, ref read[0], ref read[1], ref read[2], ref read[3], ref read[4]));
 			});
 		}
@@ -338,7 +338,7 @@ namespace DRASAREN.Interop.Stubs
 					AutomationItem[] changed = items.Cast<AutomationItem>().Where(item => item.IsActive && item.Changed()).ToArray();
 					if (changed.Length > 0)
 					{
-						SendDataChange(0, 1, changed);
+						SendDataChange(0, (short)OPCDataSource.OPCCache, changed);
 					}
 				}
 			}

@@ -266,12 +266,12 @@ namespace DRASAREN.Interop.Stubs
 			object value;
 			int quality;
 			DateTime timeStamp;
-			return Sample(1, out value, out quality, out timeStamp) == 0 && (Sent == null || !Sent.SequenceEqual(new object[] { value, quality, timeStamp }));
+			return Sample((short)OPCDataSource.OPCCache, out value, out quality, out timeStamp) == 0 && (Sent == null || !Sent.SequenceEqual(new object[] { value, quality, timeStamp }));
 		}
 
 		private int Sample(short source, out object value, out int quality, out DateTime timeStamp)
 		{
-			quality = source == 1 && !(IsActive && group.IsActive) ? Tag.OutOfService : Tag.Good;
+			quality = source == (short)OPCDataSource.OPCCache && !(IsActive && group.IsActive) ? Tag.OutOfService : Tag.Good;
 			timeStamp = Tag.TimeStamp;
 			return Tag.Convert(Tag.Value, requestedDataType != 0 ? requestedDataType : CanonicalDataType, out value);
 		}

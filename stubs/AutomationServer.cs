@@ -58,7 +58,7 @@ namespace DRASAREN.Interop.Stubs
 		public short MinorVersion { get { return Device.MinorVersion; } }
 		public short BuildNumber { get { return Device.BuildNumber; } }
 		public string VendorInfo { get { return Device.VendorInfo; } }
-		public int ServerState { get { return device != null ? 1 : 6; } }
+		public int ServerState { get { return (int)(device != null ? OPCServerState.OPCRunning : OPCServerState.OPCDisconnected); } }
 		public string ServerName { get { return device != null ? ComRegistry.ProgID(device.GetType()) : ""; } }
 		public string ServerNode { get { return node; } }
 		public string ClientName { get; set; } = "";

@@ -77,8 +77,7 @@ namespace DRASAREN.Interop {
             }
             // Missing.Value leaves the optional Node argument out of the COM call, rather than
             // passing null.
-            object Node = System.Reflection.Missing.Value;
-            ((COMISDACAutoServerEx)this.ocx).ConnectViaCLSID(CLSID, Node);
+            ((COMISDACAutoServerEx)this.ocx).ConnectViaCLSID(CLSID, System.Reflection.Missing.Value);
         }
         
         [
@@ -400,8 +399,7 @@ namespace DRASAREN.Interop {
             if (this.ocx == null) {
                 throw new AxHost.InvalidActiveXStateException("QueryAvailableLocaleIDs", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object LocaleIDs = this.ocx.QueryAvailableLocaleIDs();
-            return (int[])Util.CreateZeroBasedArray((Array)LocaleIDs, typeof(System.Int32));
+            return (int[])Util.CreateZeroBasedArray((Array)this.ocx.QueryAvailableLocaleIDs(), typeof(System.Int32));
         }
 
         public string GetErrorString(int ErrorCode) {
@@ -440,16 +438,14 @@ namespace DRASAREN.Interop {
                 throw new AxHost.InvalidActiveXStateException("Connect", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             // Missing.Value omits Node from the call, as in the single-argument ConnectViaCLSID.
-            object Node = System.Reflection.Missing.Value;
-            this.ocx.Connect(ProgID, Node);
+            this.ocx.Connect(ProgID, System.Reflection.Missing.Value);
         }
 
         public string[] GetOPCServers(string Node) {
             if (this.ocx == null) {
                 throw new AxHost.InvalidActiveXStateException("GetOPCServers", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object ProgIDList = this.ocx.GetOPCServers(Node);
-            return (string[])Util.CreateZeroBasedArray((Array)ProgIDList, typeof(System.String));
+            return (string[])Util.CreateZeroBasedArray((Array)this.ocx.GetOPCServers(Node), typeof(System.String));
         }
 
         public string[] GetOPCServers() {
@@ -457,9 +453,7 @@ namespace DRASAREN.Interop {
                 throw new AxHost.InvalidActiveXStateException("GetOPCServers", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             // Missing.Value omits Node, so the server picks the node itself.
-            object Node = System.Reflection.Missing.Value;
-            object ProgIDList = this.ocx.GetOPCServers(Node);
-            return (string[])Util.CreateZeroBasedArray((Array)ProgIDList, typeof(System.String));
+            return (string[])Util.CreateZeroBasedArray((Array)this.ocx.GetOPCServers(System.Reflection.Missing.Value), typeof(System.String));
         }
 
         protected override void CreateSink() {

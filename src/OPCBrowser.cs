@@ -63,7 +63,7 @@ namespace DRASAREN.Interop
 		{
 			get
 			{
-				return (OPCNamespaceTypes)(browser.Organization);
+				return (OPCNamespaceTypes)browser.Organization;
 			}				
 		}
 
@@ -186,7 +186,7 @@ namespace DRASAREN.Interop
 		{
 			try
 			{
-				System.Array a_Paths = (System.Array)(browser.GetAccessPaths(ItemID));
+				System.Array a_Paths = (System.Array)browser.GetAccessPaths(ItemID);
 				if(a_Paths != null)
 				{
 					return (string[])Util.CreateZeroBasedArray(a_Paths, typeof(string));

@@ -94,7 +94,7 @@ namespace DRASAREN.Interop
 			{
 				// Returns the wrapper already registered for this server rather than creating a
 				// new one.
-				return (OPCServer)(OPCServer.RCW2Wrapper[group.Parent]);
+				return (OPCServer)OPCServer.RCW2Wrapper[group.Parent];
 			}
 		}
 

@@ -88,7 +88,7 @@ namespace DRASAREN.Interop
 		{
 			get
 			{
-				return (OPCServer)(OPCServer.RCW2Wrapper[groups.Parent]);
+				return (OPCServer)OPCServer.RCW2Wrapper[groups.Parent];
 			}
 		}
 
